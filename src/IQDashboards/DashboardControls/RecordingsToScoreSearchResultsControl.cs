@@ -39,7 +39,7 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
     {
         private static readonly string RecordingsToScoreSearchResultsId = "RecordingsToScore.SearchResultsControl";
 
-        private static readonly string ExecutingSearchMessage = Searches.ExecutingSearchMessage;
+        private static readonly string ExecutingSearchMessage = PELMEDEX.Recorder.Cafe.Searches.Searches.ExecutingSearchMessage;
         private static readonly string ScorecardStatuswithPath = IQResources.ScorecardStatuswithPath;
         private static readonly string ActiveScorecardDeleted = IQResources.ActiveScorecardDeleted;
         private static readonly string ActiveScorecardDeletedTitle = IQResources.ActiveScorecardDeletedTitle;
@@ -987,7 +987,7 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
                 _scorecardNameLabel.Text =
                     String.Format(CultureInfo.CurrentCulture, ScorecardStatuswithPath,
                                     selectedScorecard.ScorecardRow.Cells[ScorecardSearchDataColumnKeys.ScoringStateDisplayName].Value,
-                                    selectedScorecard.ScorecardRow.Cells[ScorecardSearchDataColumnKeys.DirectoryName].Value + Path.DirectorySeparatorChar +  selectedScorecard.ScorecardRow.Cells[ScorecardSearchDataColumnKeys.QuestionnaireName].Value);
+                                    selectedScorecard.ScorecardRow.Cells[ScorecardSearchDataColumnKeys.DirectoryName].Value + Path.DirectorySeparatorChar.ToString() +  selectedScorecard.ScorecardRow.Cells[ScorecardSearchDataColumnKeys.QuestionnaireName].Value);
                 _scoredUserLabel.Text = (selectedScorecard.ScorecardRow.Cells[ScorecardSearchDataColumnKeys.ScoredUserDisplayName].Value != null) ? selectedScorecard.ScorecardRow.Cells[ScorecardSearchDataColumnKeys.ScoredUserDisplayName].Value.ToString() : string.Empty;
             }
             else
