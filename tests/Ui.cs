@@ -30,13 +30,32 @@ namespace PELMEDEX.Interaction.Quality.Tests
             return RecorderServer.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "recorder-data.txt"));
         }
 
-        /// <summary>Runs the body on a new UI thread; the forms it leaves open are disposed.</summary>
-        public static void Run(Action body)
+        /// <summary>One UI thread for every test: Mono's forms keep to the thread that showed the first window.</summary>
+        static readonly Lazy<Control> _uiThread = new Lazy<Control>(() =>
         {
-            Exception error = null;
+            Control marshal = null;
+            ManualResetEvent ready = new ManualResetEvent(false);
             Thread thread = new Thread(() =>
             {
                 SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                marshal = new Control();
+                marshal.CreateControl();
+                ready.Set();
+                Application.Run();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.WaitOne();
+            return marshal;
+        });
+
+        /// <summary>Runs the body on the UI thread; the forms it leaves open are disposed.</summary>
+        public static void Run(Action body)
+        {
+            Exception error = null;
+            _uiThread.Value.Invoke((MethodInvoker)(() =>
+            {
                 try
                 {
                     body();
@@ -49,13 +68,11 @@ namespace PELMEDEX.Interaction.Quality.Tests
                 }
                 finally
                 {
+                    _failureInDialog = null;
                     foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
                         form.Dispose();
                 }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+            }));
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
         }

@@ -1,0 +1,135 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using PELMEDEX.Cafe.Library.Services;
+using PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls;
+using PELMEDEX.Interaction.Quality.IQRegisteredViews;
+using PELMEDEX.Recorder.Cafe.Searches;
+using PELMEDEX.Recorder.Shared.DB;
+using Xunit;
+
+namespace PELMEDEX.Interaction.Quality.Tests
+{
+    /// <summary>Job 3: the search sent to the recorder server lists exactly the matching scorecards.</summary>
+    public class SearchTests
+    {
+        static void CheckStatuses(Control attributes, params string[] statuses)
+        {
+            foreach (CheckBox box in Ui.Find<GenericEnumCheckboxAttributeControl>(attributes, "_scoringStatusCheckboxAttributeControl").Controls[0].Controls)
+                box.Checked = statuses.Contains(box.Text);
+        }
+
+        static void Evaluators(Control attributes, params string[] typedNames)
+        {
+            DisplayNameAutoCompleteAttributeControl evaluators = Ui.Find<DisplayNameAutoCompleteAttributeControl>(attributes, "_scoringUsersAutoCompleteAttributeControl");
+            evaluators.SetIndividuals(new System.Collections.Generic.List<DisplayNameIndividual>());
+            foreach (string name in typedNames)
+            {
+                evaluators.AutoCompleteDisplayNameControl.Text = name;
+                Ui.Find<Button>(evaluators, "_add").PerformClick();
+            }
+        }
+
+        [Fact]
+        public void TheDefaultSearchListsTheUsersAssignedAndSavedScorecards()
+        {
+            Ui.Run(() =>
+            {
+                CafeHost host = Ui.StartHost();
+                Ui.Show(host);
+                IQRecordingsToScoreRegisteredView view = Ui.CreateView(host);
+                Assert.Equal(new[] { 1, 2, 4, 5 }, Ui.Rows(view));
+                Assert.Equal("Recordings to Score (4)", Ui.Title(view));
+            });
+        }
+
+        [Fact]
+        public void RunSearchFromTheToolbarSearchesWithTheChangedCriteria()
+        {
+            Ui.Run(() =>
+            {
+                CafeHost host = Ui.StartHost();
+                Ui.Show(host);
+                IQRecordingsToScoreRegisteredView view = Ui.CreateView(host);
+                CheckStatuses(Ui.Attributes(view), "Finished");
+                Evaluators(Ui.Attributes(view), "Blair Morgan", "cas");
+
+                Assert.True(Ui.NewResults(view, () => Assert.True(host.Execute(host.Commands.ToolBars.Single().Buttons.Single()))));
+                Assert.Equal(new[] { 7, 10 }, Ui.Rows(view));
+                Assert.Equal("Recordings to Score (2)", Ui.Title(view));
+            });
+        }
+
+        [Fact]
+        public void ARecordingDateRangeAndAResultLimitNarrowTheRows()
+        {
+            Ui.Run(() =>
+            {
+                CafeHost host = Ui.StartHost();
+                Ui.Show(host);
+                IQRecordingsToScoreRegisteredView view = Ui.CreateView(host, form =>
+                {
+                    Control attributes = form.AttributeControl;
+                    CheckStatuses(attributes, "Assigned", "Saved", "Finished");
+                    Ui.Find<ComboBox>(attributes, "_comboBoxType").SelectedValue = IRSearchAttributeNames.RECORDING_DATE;
+                    Ui.Find<RadioButton>(attributes, "_range").Checked = true;
+                    Ui.Find<DateTimePicker>(attributes, "_start").Value = DateTime.Today.AddDays(-6);
+                    Ui.Find<DateTimePicker>(attributes, "_end").Value = DateTime.Today.AddDays(-2);
+                    Ui.Find<TextBox>(attributes, "_maxResultsNumericTextBox").Text = "2";
+                });
+                // Recorded 2, 3 and 6 days ago: forms 1, 2 and 3; the two scored last are kept.
+                Assert.Equal(new[] { 1, 2 }, Ui.Rows(view));
+            });
+        }
+
+        [Fact]
+        public void CheckedStatusesAreJoinedByOrAndNoneCheckedLeavesStatusOut()
+        {
+            Ui.Run(() =>
+            {
+                CafeHost host = Ui.StartHost();
+                Ui.Show(host);
+                IQRecordingsToScoreRegisteredView view = Ui.CreateView(host, form => CheckStatuses(form.AttributeControl, "Assigned", "Finished"));
+                Assert.Equal(new[] { 1, 3, 4, 12 }, Ui.Rows(view));
+
+                CheckStatuses(Ui.Attributes(view));
+                Assert.True(Ui.NewResults(view, view.RunSearch));
+                Assert.Equal(new[] { 1, 2, 3, 4, 5, 12 }, Ui.Rows(view));
+            });
+        }
+
+        [Fact]
+        public void AResultLimitEmptyOrOutOfRangeIsRefusedWithAMessageAndNoSearch()
+        {
+            Ui.Run(() =>
+            {
+                CafeHost host = Ui.StartHost();
+                Ui.Show(host);
+                IQRecordingsToScoreRegisteredView view = Ui.CreateView(host);
+                foreach (string limit in new[] { "", "1001" })
+                {
+                    Ui.Find<TextBox>(view, "_maxResultsNumericTextBox").Text = limit;
+                    Func<string> caption = Ui.OnMessageBox();
+                    Assert.False(Ui.NewResults(view, view.RunSearch, 1000));
+                    Assert.Equal("Result Limit", caption());
+                }
+            });
+        }
+
+        [Fact]
+        public void AnEvaluatorNameThatMatchesNobodyFailsValidationAndNothingIsSearched()
+        {
+            Ui.Run(() =>
+            {
+                CafeHost host = Ui.StartHost();
+                Ui.Show(host);
+                IQRecordingsToScoreRegisteredView view = Ui.CreateView(host);
+                Ui.Find<DisplayNameAutoCompleteAttributeControl>(view, "_scoringUsersAutoCompleteAttributeControl").AutoCompleteDisplayNameControl.Text = "Nobody";
+                Func<string> caption = Ui.OnMessageBox();
+                Assert.False(Ui.NewResults(view, view.RunSearch, 1000));
+                Assert.Equal("Evaluators", caption());
+                Assert.Equal(new[] { 1, 2, 4, 5 }, Ui.Rows(view));
+            });
+        }
+    }
+}
