@@ -1,6 +1,5 @@
 using System.IO;
 using System.Windows.Forms;
-using PELMEDEX.Cafe.Library.Services;
 using PELMEDEX.Interaction.Quality.IQRegisteredViews;
 using PELMEDEX.Recorder.Cafe.Resources.DB;
 using PELMEDEX.Recorder.Cafe.Searches.ScorecardSearches;
@@ -23,9 +22,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
             Ui.Run(() =>
             {
                 RecorderServer server = Ui.LoadServer();
-                CafeHost host = Ui.StartHost(server);
-                Ui.Show(host);
-                IQRecordingsToScoreRegisteredView view = Ui.CreateView(host);
+                IQRecordingsToScoreRegisteredView view = Ui.OpenView(server);
                 Ui.Select(view, 2);
 
                 server.ChangeScorecard(Ui.FormId(2), IRDBScoringState.Finished, 90);
@@ -42,9 +39,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
             Ui.Run(() =>
             {
                 RecorderServer server = Ui.LoadServer();
-                CafeHost host = Ui.StartHost(server);
-                Ui.Show(host);
-                IQRecordingsToScoreRegisteredView view = Ui.CreateView(host);
+                IQRecordingsToScoreRegisteredView view = Ui.OpenView(server);
 
                 server.DeleteScorecard(Ui.FormId(1));
                 Assert.True(Ui.Pump(() => Ui.Rows(view).Length == 3));

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using PELMEDEX.Cafe.Library.Services;
 using PELMEDEX.Interaction.Quality.IQRegisteredViews;
 using PELMEDEX.Recorder.Cafe.Resources.Scorecard;
 using PELMEDEX.Recorder.Server;
@@ -12,13 +11,6 @@ namespace PELMEDEX.Interaction.Quality.Tests
     /// <summary>Job 4: the selected scorecard is previewed; Job 5: scoring loads it and stops at the license check.</summary>
     public class PreviewTests
     {
-        static IQRecordingsToScoreRegisteredView DefaultView(RecorderServer server = null)
-        {
-            CafeHost host = Ui.StartHost(server);
-            Ui.Show(host);
-            return Ui.CreateView(host);
-        }
-
         static string Text(Control view, string name)
         {
             return Ui.Find<Control>(view, name).Text;
@@ -34,7 +26,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
         {
             Ui.Run(() =>
             {
-                IQRecordingsToScoreRegisteredView view = DefaultView();
+                IQRecordingsToScoreRegisteredView view = Ui.OpenView();
                 Ui.Select(view, 2);
 
                 Assert.StartsWith("Eli Agent - ", Text(view, "_linkLabelRecordingTitle"));
@@ -59,7 +51,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
             Ui.Run(() =>
             {
                 RecorderServer server = Ui.LoadServer();
-                IQRecordingsToScoreRegisteredView view = DefaultView(server);
+                IQRecordingsToScoreRegisteredView view = Ui.OpenView(server);
                 Button score = Ui.Find<Button>(view, "_scoreButton");
                 Ui.Select(view, 2);
                 Assert.True(score.Visible);
@@ -84,7 +76,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
         {
             Ui.Run(() =>
             {
-                IQRecordingsToScoreRegisteredView view = DefaultView();
+                IQRecordingsToScoreRegisteredView view = Ui.OpenView();
                 Ui.Select(view, 2);
                 SplitContainer split = Ui.Find<SplitContainer>(view, "_splitContainer");
                 CheckBox preview = Ui.Find<CheckBox>(view, "_scorecardPreviewCheckBox");
@@ -102,7 +94,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
         {
             Ui.Run(() =>
             {
-                IQRecordingsToScoreRegisteredView view = DefaultView();
+                IQRecordingsToScoreRegisteredView view = Ui.OpenView();
                 Ui.Select(view, 2);
                 Preview(view).Controls.OfType<Button>().Single(button => button.Text == "Report").PerformClick();
 
@@ -120,7 +112,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
             {
                 using (TraceCapture trace = new TraceCapture())
                 {
-                    IQRecordingsToScoreRegisteredView view = DefaultView();
+                    IQRecordingsToScoreRegisteredView view = Ui.OpenView();
                     Ui.Select(view, 2);
                     int openForms = Application.OpenForms.Count;
                     Ui.Find<Button>(view, "_scoreButton").PerformClick();

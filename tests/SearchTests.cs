@@ -35,9 +35,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
         {
             Ui.Run(() =>
             {
-                CafeHost host = Ui.StartHost();
-                Ui.Show(host);
-                IQRecordingsToScoreRegisteredView view = Ui.CreateView(host);
+                IQRecordingsToScoreRegisteredView view = Ui.OpenView();
                 Assert.Equal(new[] { 1, 2, 4, 5 }, Ui.Rows(view));
                 Assert.Equal("Recordings to Score (4)", Ui.Title(view));
             });
@@ -65,9 +63,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
         {
             Ui.Run(() =>
             {
-                CafeHost host = Ui.StartHost();
-                Ui.Show(host);
-                IQRecordingsToScoreRegisteredView view = Ui.CreateView(host, form =>
+                IQRecordingsToScoreRegisteredView view = Ui.OpenView(null, form =>
                 {
                     Control attributes = form.AttributeControl;
                     CheckStatuses(attributes, "Assigned", "Saved", "Finished");
@@ -87,9 +83,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
         {
             Ui.Run(() =>
             {
-                CafeHost host = Ui.StartHost();
-                Ui.Show(host);
-                IQRecordingsToScoreRegisteredView view = Ui.CreateView(host, form => CheckStatuses(form.AttributeControl, "Assigned", "Finished"));
+                IQRecordingsToScoreRegisteredView view = Ui.OpenView(null, form => CheckStatuses(form.AttributeControl, "Assigned", "Finished"));
                 Assert.Equal(new[] { 1, 3, 4, 12 }, Ui.Rows(view));
 
                 CheckStatuses(Ui.Attributes(view));
@@ -103,9 +97,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
         {
             Ui.Run(() =>
             {
-                CafeHost host = Ui.StartHost();
-                Ui.Show(host);
-                IQRecordingsToScoreRegisteredView view = Ui.CreateView(host);
+                IQRecordingsToScoreRegisteredView view = Ui.OpenView();
                 foreach (string limit in new[] { "", "1001" })
                 {
                     Ui.Find<TextBox>(view, "_maxResultsNumericTextBox").Text = limit;
@@ -121,9 +113,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
         {
             Ui.Run(() =>
             {
-                CafeHost host = Ui.StartHost();
-                Ui.Show(host);
-                IQRecordingsToScoreRegisteredView view = Ui.CreateView(host);
+                IQRecordingsToScoreRegisteredView view = Ui.OpenView();
                 Ui.Find<DisplayNameAutoCompleteAttributeControl>(view, "_scoringUsersAutoCompleteAttributeControl").AutoCompleteDisplayNameControl.Text = "Nobody";
                 Func<string> caption = Ui.OnMessageBox();
                 Assert.False(Ui.NewResults(view, view.RunSearch, 1000));

@@ -175,6 +175,14 @@ namespace PELMEDEX.Interaction.Quality.Tests
             return view;
         }
 
+        /// <summary>A new host with its window, and a view created with the dialog as set up.</summary>
+        public static IQRecordingsToScoreRegisteredView OpenView(RecorderServer server = null, Action<RecordingsToScoreSearchAttributesForm> setUp = null)
+        {
+            CafeHost host = StartHost(server);
+            Show(host);
+            return CreateView(host, setUp);
+        }
+
         public static T Find<T>(Control root, string name) where T : Control
         {
             return (T)root.Controls.Find(name, true).Single();
