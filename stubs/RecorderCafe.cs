@@ -67,12 +67,12 @@ namespace PELMEDEX.Recorder.Cafe.Resources
     /// <summary>The signed-in user's rights, read from the recorder server.</summary>
     public static class RecorderUserRights
     {
-        public static Session Session { get; private set; }
         public static bool OverrideFinishedForms { get; private set; }
 
+        /// <summary>Binds the rights to this session's user.</summary>
         public static void InitializeSession(Session session)
         {
-            Session = session;
+            RetrieveUserRights(session);
         }
 
         public static void RetrieveUserRights(Session session)
