@@ -61,6 +61,10 @@ namespace PELMEDEX.Cafe.Host
                 if (_tabs.SelectedTab != null)
                     ((CafeContentView)_tabs.SelectedTab.Tag).Show();
             };
+            _tabs.ContextMenuStrip = new ContextMenuStrip();
+            _tabs.ContextMenuStrip.Items.Add("Rename...", null, (sender, e) => Rename(host.ContentSpace.ContentGroup.ActiveView));
+            _tabs.ContextMenuStrip.Items.Add("Close", null, (sender, e) => host.ContentSpace.ContentGroup.ActiveView.Close());
+            _tabs.ContextMenuStrip.Opening += (sender, e) => e.Cancel = host.ContentSpace.ContentGroup.ActiveView == null;
             foreach (CafeContentView view in host.ContentSpace.ContentGroup.Items)
                 AddTab(view);
             Application.Idle += RefreshState;
@@ -114,9 +118,6 @@ namespace PELMEDEX.Cafe.Host
             page.Controls.Add(cover);
             view.View.Dock = DockStyle.Fill;
             page.Controls.Add(view.View);
-            page.ContextMenuStrip = new ContextMenuStrip();
-            page.ContextMenuStrip.Items.Add("Rename...", null, (sender, e) => Rename(view));
-            page.ContextMenuStrip.Items.Add("Close", null, (sender, e) => view.Close());
             _tabs.TabPages.Add(page);
             SelectActiveTab();
         }
