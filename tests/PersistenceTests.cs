@@ -43,14 +43,8 @@ namespace PELMEDEX.Interaction.Quality.Tests
                 IQRecordingsToScoreRegisteredView view = Ui.CreateView(host, form =>
                 {
                     Control attributes = form.AttributeControl;
-                    Ui.Find<GenericEnumCheckboxAttributeControl>(attributes, "_scoringStatusCheckboxAttributeControl").CheckChoices(new[] { "Finished" });
-                    DisplayNameAutoCompleteAttributeControl evaluators = Ui.Find<DisplayNameAutoCompleteAttributeControl>(attributes, "_scoringUsersAutoCompleteAttributeControl");
-                    evaluators.SetIndividuals(new List<DisplayNameIndividual>());
-                    foreach (string name in new[] { "Blair Morgan", "Casey Quinn" })
-                    {
-                        evaluators.AutoCompleteDisplayNameControl.Text = name;
-                        evaluators.ValidateSearchControlUI();
-                    }
+                    Ui.CheckStatuses(attributes, "Finished");
+                    Ui.Evaluators(attributes, "Blair Morgan", "Casey Quinn");
                     Ui.Find<ComboBox>(attributes, "_comboBoxType").SelectedValue = IRSearchAttributeNames.RECORDING_DATE;
                     Ui.Find<RadioButton>(attributes, "_range").Checked = true;
                     Ui.Find<DateTimePicker>(attributes, "_start").Value = DateTime.Today.AddDays(-25);

@@ -58,8 +58,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
                 Ui.Select(view, 4);
                 Assert.False(score.Visible);
 
-                foreach (CheckBox box in Ui.Find<Control>(view, "_scoringStatusCheckboxAttributeControl").Controls[0].Controls)
-                    box.Checked = box.Text == "Finished";
+                Ui.CheckStatuses(view, "Finished");
                 Assert.True(Ui.NewResults(view, view.RunSearch));
                 Ui.Select(view, 3);
                 Assert.False(score.Visible);

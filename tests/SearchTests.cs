@@ -13,23 +13,6 @@ namespace PELMEDEX.Interaction.Quality.Tests
     /// <summary>Job 3: the search sent to the recorder server lists exactly the matching scorecards.</summary>
     public class SearchTests
     {
-        static void CheckStatuses(Control attributes, params string[] statuses)
-        {
-            foreach (CheckBox box in Ui.Find<GenericEnumCheckboxAttributeControl>(attributes, "_scoringStatusCheckboxAttributeControl").Controls[0].Controls)
-                box.Checked = statuses.Contains(box.Text);
-        }
-
-        static void Evaluators(Control attributes, params string[] typedNames)
-        {
-            DisplayNameAutoCompleteAttributeControl evaluators = Ui.Find<DisplayNameAutoCompleteAttributeControl>(attributes, "_scoringUsersAutoCompleteAttributeControl");
-            evaluators.SetIndividuals(new System.Collections.Generic.List<DisplayNameIndividual>());
-            foreach (string name in typedNames)
-            {
-                evaluators.AutoCompleteDisplayNameControl.Text = name;
-                Ui.Find<Button>(evaluators, "_add").PerformClick();
-            }
-        }
-
         [Fact]
         public void TheDefaultSearchListsTheUsersAssignedAndSavedScorecards()
         {
@@ -49,8 +32,8 @@ namespace PELMEDEX.Interaction.Quality.Tests
                 CafeHost host = Ui.StartHost();
                 Ui.Show(host);
                 IQRecordingsToScoreRegisteredView view = Ui.CreateView(host);
-                CheckStatuses(Ui.Attributes(view), "Finished");
-                Evaluators(Ui.Attributes(view), "Blair Morgan", "cas");
+                Ui.CheckStatuses(Ui.Attributes(view), "Finished");
+                Ui.Evaluators(Ui.Attributes(view), "Blair Morgan", "cas");
 
                 Assert.True(Ui.NewResults(view, () => Assert.True(host.Execute(host.Commands.ToolBars.Single().Buttons.Single()))));
                 Assert.Equal(new[] { 7, 10 }, Ui.Rows(view));
@@ -66,7 +49,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
                 IQRecordingsToScoreRegisteredView view = Ui.OpenView(null, form =>
                 {
                     Control attributes = form.AttributeControl;
-                    CheckStatuses(attributes, "Assigned", "Saved", "Finished");
+                    Ui.CheckStatuses(attributes, "Assigned", "Saved", "Finished");
                     Ui.Find<ComboBox>(attributes, "_comboBoxType").SelectedValue = IRSearchAttributeNames.RECORDING_DATE;
                     Ui.Find<RadioButton>(attributes, "_range").Checked = true;
                     Ui.Find<DateTimePicker>(attributes, "_start").Value = DateTime.Today.AddDays(-6);
@@ -83,10 +66,10 @@ namespace PELMEDEX.Interaction.Quality.Tests
         {
             Ui.Run(() =>
             {
-                IQRecordingsToScoreRegisteredView view = Ui.OpenView(null, form => CheckStatuses(form.AttributeControl, "Assigned", "Finished"));
+                IQRecordingsToScoreRegisteredView view = Ui.OpenView(null, form => Ui.CheckStatuses(form.AttributeControl, "Assigned", "Finished"));
                 Assert.Equal(new[] { 1, 3, 4, 12 }, Ui.Rows(view));
 
-                CheckStatuses(Ui.Attributes(view));
+                Ui.CheckStatuses(Ui.Attributes(view));
                 Assert.True(Ui.NewResults(view, view.RunSearch));
                 Assert.Equal(new[] { 1, 2, 3, 4, 5, 12 }, Ui.Rows(view));
             });

@@ -10,6 +10,7 @@ using PELMEDEX.Cafe.Host;
 using PELMEDEX.Cafe.Library.Services;
 using PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls;
 using PELMEDEX.Interaction.Quality.IQRegisteredViews;
+using PELMEDEX.Recorder.Cafe.Searches;
 using PELMEDEX.Recorder.Cafe.Searches.ScorecardSearches;
 using PELMEDEX.Recorder.Server;
 using Xunit;
@@ -181,6 +182,25 @@ namespace PELMEDEX.Interaction.Quality.Tests
             CafeHost host = StartHost(server);
             Show(host);
             return CreateView(host, setUp);
+        }
+
+        /// <summary>Checks exactly these statuses, by their boxes.</summary>
+        public static void CheckStatuses(Control attributes, params string[] statuses)
+        {
+            foreach (CheckBox box in Ui.Find<GenericEnumCheckboxAttributeControl>(attributes, "_scoringStatusCheckboxAttributeControl").Controls[0].Controls)
+                box.Checked = statuses.Contains(box.Text);
+        }
+
+        /// <summary>Chooses the evaluators afresh, each typed and added as a user does.</summary>
+        public static void Evaluators(Control attributes, params string[] typedNames)
+        {
+            DisplayNameAutoCompleteAttributeControl evaluators = Ui.Find<DisplayNameAutoCompleteAttributeControl>(attributes, "_scoringUsersAutoCompleteAttributeControl");
+            evaluators.SetIndividuals(new List<DisplayNameIndividual>());
+            foreach (string name in typedNames)
+            {
+                evaluators.AutoCompleteDisplayNameControl.Text = name;
+                Ui.Find<Button>(evaluators, "_add").PerformClick();
+            }
         }
 
         public static T Find<T>(Control root, string name) where T : Control
