@@ -89,6 +89,17 @@ namespace PELMEDEX.Interaction.Quality.Tests
         }
 
         [Fact]
+        public void ThePreviewUncheckedInTheDialogKeepsTheNewViewsPreviewPaneCollapsed()
+        {
+            Ui.Run(() =>
+            {
+                IQRecordingsToScoreRegisteredView view = Ui.OpenView(setUp: form => Ui.Find<CheckBox>(form.AttributeControl, "_scorecardPreviewCheckBox").Checked = false);
+                Ui.Select(view, 2);
+                Assert.True(Ui.Find<SplitContainer>(view, "_splitContainer").Panel2Collapsed);
+            });
+        }
+
+        [Fact]
         public void RunReportFromThePreviewShowsTheReportData()
         {
             Ui.Run(() =>

@@ -173,6 +173,7 @@ namespace PELMEDEX.Interaction.Quality.IQRegisteredViews
                 _recordingsToScoreSearchAttributesControl.SetSearchTerms(search.SearchAttributes);
                 _recordingsToScoreSearchAttributesControl.SetMaxResults(search.MaxResults);
                 _recordingsToScoreSearchAttributesControl.DisplayScorecardPreview = search.DisplayScorecardPreview;
+                _recordingsToScoreSearchResultsControl.DisplayScorecardPreview = search.DisplayScorecardPreview;
             }
         }
 
