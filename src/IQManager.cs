@@ -118,12 +118,13 @@ namespace PELMEDEX.Interaction.Quality
         }//end of ProcessConnectionStateChanged
 
         /// <summary>
-        /// Throws a null reference if a notification arrives before Initialize has created the
-        /// factory.
+        /// A notification that arrives before Initialize has created the factory is ignored, as no
+        /// view exists yet.
         /// </summary>
         public void ProcessRecorderDatabaseUpdate(RecorderDBNotification e)
         {
-            _IQRegisteredViewsFactory.ManageRecorderDatabaseUpdates(e);
+            if (_IQRegisteredViewsFactory != null)
+                _IQRegisteredViewsFactory.ManageRecorderDatabaseUpdates(e);
         }//end of ProcessRecorderDatabaseUpdate
 
         public void SetResourcesCulture(System.Globalization.CultureInfo applicationUICulture)

@@ -164,10 +164,12 @@ namespace PELMEDEX.Interaction.Quality
                             foreach (PELMEDEX.Recorder.Shared.WeakReference<IIQRegisteredView> view in _registeredViewInstances)
                             {
                                 // Entries whose view has been collected are skipped but stay in
-                                // the list.
-                                if (view.Target != null)
+                                // the list. The target is read once, so a collection between
+                                // the test and the call cannot end the loop.
+                                IIQRegisteredView target = view.Target;
+                                if (target != null)
                                 {
-                                    view.Target.ProcessConnectionStateChanged(e);
+                                    target.ProcessConnectionStateChanged(e);
                                 }
                             }
                         }
@@ -193,9 +195,10 @@ namespace PELMEDEX.Interaction.Quality
                         {
                             foreach (PELMEDEX.Recorder.Shared.WeakReference<IIQRegisteredView> view in _registeredViewInstances)
                             {
-                                if (view.Target != null)
+                                IIQRegisteredView target = view.Target;
+                                if (target != null)
                                 {
-                                    view.Target.ProcessRecorderDatabaseUpdate(notification);
+                                    target.ProcessRecorderDatabaseUpdate(notification);
                                 }
                             }
                         }

@@ -1,9 +1,11 @@
 using System.IO;
 using System.Windows.Forms;
+using PELMEDEX.IceLib.QualityManagement;
 using PELMEDEX.Interaction.Quality.IQRegisteredViews;
 using PELMEDEX.Recorder.Cafe.Resources.DB;
 using PELMEDEX.Recorder.Cafe.Searches.ScorecardSearches;
 using PELMEDEX.Recorder.Server;
+using PELMEDEX.Recorder.Shared;
 using Xunit;
 
 namespace PELMEDEX.Interaction.Quality.Tests
@@ -46,6 +48,12 @@ namespace PELMEDEX.Interaction.Quality.Tests
                 Assert.Equal(new[] { 2, 4, 5 }, Ui.Rows(view));
                 Assert.Equal("Recordings to Score (3)", Ui.Title(view));
             });
+        }
+
+        [Fact]
+        public void ANotificationBeforeTheFactoryExistsIsIgnored()
+        {
+            new IQManager(null, null).ProcessRecorderDatabaseUpdate(new RecorderDBNotification((int)RecorderDatabaseNotificationType.FormChanged, null, null, Ui.FormId(1).ToString(), null, null, "2", null));
         }
     }
 }

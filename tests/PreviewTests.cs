@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using PELMEDEX.Interaction.Quality.IQRegisteredViews;
 using PELMEDEX.Recorder.Cafe.Resources.Scorecard;
+using PELMEDEX.Recorder.Cafe.Resources.Security;
 using PELMEDEX.Recorder.Server;
 using Xunit;
 
@@ -57,6 +58,7 @@ namespace PELMEDEX.Interaction.Quality.Tests
                 Assert.True(score.Visible);
                 Ui.Select(view, 4);
                 Assert.False(score.Visible);
+                Assert.Equal(IRRightsMask.CanBeScored, Preview(view).RecordingRightsMask);
 
                 Ui.CheckStatuses(view, "Finished");
                 Assert.True(Ui.NewResults(view, view.RunSearch));

@@ -76,6 +76,24 @@ namespace PELMEDEX.Interaction.Quality.Tests
         }
 
         [Fact]
+        public void ASearchThatCannotBeBuiltIsNotSent()
+        {
+            Ui.Run(() =>
+            {
+                IQRecordingsToScoreRegisteredView view = Ui.OpenView(null, form =>
+                {
+                    Ui.CheckStatuses(form.AttributeControl, "Finished");
+                    ComboBox dateType = Ui.Find<ComboBox>(form.AttributeControl, "_comboBoxType");
+                    dateType.SelectedIndex = -1;
+                    form.AttributeControl.RunSearchButton.PerformClick();
+                    Assert.Equal(DialogResult.None, form.DialogResult);
+                    dateType.SelectedIndex = 0;
+                });
+                Assert.Equal(new[] { 3, 12 }, Ui.Rows(view));
+            });
+        }
+
+        [Fact]
         public void AResultLimitEmptyOrOutOfRangeIsRefusedWithAMessageAndNoSearch()
         {
             Ui.Run(() =>

@@ -88,7 +88,7 @@ namespace PELMEDEX.Interaction.Quality.IQRegisteredViews
 
         /// <summary>
         /// Before the content view arrives this reads the pending flag, which holds the opposite
-        /// value of what the setter was given.
+        /// value of what the setter was given, so it is turned back.
         /// </summary>
         public bool IsBusy
         {
@@ -100,7 +100,7 @@ namespace PELMEDEX.Interaction.Quality.IQRegisteredViews
                 }
                 else
                 {
-                    return _pendingResetBusy;
+                    return !_pendingResetBusy;
                 }
             }
             set
@@ -398,7 +398,7 @@ namespace PELMEDEX.Interaction.Quality.IQRegisteredViews
 
         /// <summary>
         /// Runs the restored search only when it has at least one attribute; otherwise the results
-        /// stay hidden.
+        /// stay hidden and the criteria are opened.
         /// </summary>
         void ExecuteSearchOnLoad()
         {
@@ -414,7 +414,7 @@ namespace PELMEDEX.Interaction.Quality.IQRegisteredViews
                 }
                 else
                 {
-                    _recordingsToScoreSearchAttributesControl.ExpandableGroupBox.Expanded = false;
+                    _recordingsToScoreSearchAttributesControl.ExpandableGroupBox.Expanded = true;
                     _recordingsToScoreSearchResultsControl.Visible = false;
                 }
             }

@@ -699,9 +699,9 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
 				// listeners before results come in.
 				_ultraExpandableGroupBox.Expanded = false;
 
-				// The returned value is ignored. If the build fails, the event still goes out with
-				// _search as it is.
-				UpdateSearchTerms(false);
+				// If the build fails, no event goes out, so a half-built search is never run.
+				if (UpdateSearchTerms(false) == null)
+					return;
 
 				OnRefreshSearch(_search);
 			}

@@ -50,8 +50,8 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
             _recordingsToScoreSearchAttributesControl.ExpandableGroupBox.ExpansionIndicator = GroupBoxExpansionIndicator.CheckBox;
             _recordingsToScoreSearchAttributesControl.ExpandableGroupBox.HeaderClickAction = GroupBoxHeaderClickAction.ToggleExpansion;
             base.OnLoad(e);
-            // Focus is set after base.OnLoad, once the form and its controls exist.
-            _recordingsToScoreSearchAttributesControl.RunSearchButton.Focus();
+            // The button is made the active control, which takes the focus once the form is shown.
+            ActiveControl = _recordingsToScoreSearchAttributesControl.RunSearchButton;
         }
 
         protected override void Dispose(bool disposing)

@@ -49,6 +49,7 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
         private RecordingsToScoreSearch _search = new RecordingsToScoreSearch();
         private ScorecardResultsData _activeScorecard;
         private bool _displayScorecardPreview = true;
+        private BackgroundWorker _searchWorker;
 
         public event EventHandler<EventArgs<int>> SearchResultsChanged;
 
@@ -664,6 +665,10 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
         /// </summary>
         private void executeSearchWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            // A search overtaken by a newer one leaves the grid to the newer one.
+            if (sender != _searchWorker)
+                return;
+
             DataTable results = null;
             try
             {
@@ -687,9 +692,9 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
             finally
             {
                 _scorecardSearchResultsDataGrid.LoadResults(results);
-                // The preview pane is shown only when a results table came back. ExecuteSearch
-                // collapsed the pane beforehand, and this line is what opens it again.
-                _splitContainer.Panel2Collapsed = (results == null);
+                // The preview pane is shown only when a results table came back and the preview is
+                // on. ExecuteSearch collapsed the pane beforehand, and this line is what opens it again.
+                _splitContainer.Panel2Collapsed = (results == null) || !_displayScorecardPreview;
                 
                 OnSearchResultsChanged(_scorecardSearchResultsDataGrid.ResultsGrid.Rows.Count);
             }
@@ -906,7 +911,8 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
 
                 _detailsUltraPanel.Visible = true;
                 // The preview control is made only once, then reused and shown or hidden. Its
-                // RunReport handler and its rights mask are set only at that first creation.
+                // RunReport handler is set only at that first creation; its rights mask follows
+                // each selected recording.
                 if (_scorecardControl == null)
                 {
                     _scorecardControl = new ScorecardControl(ScorecardMode.Preview, true, ServicesManager.Get<IICSessionService>(true).Session);
@@ -922,14 +928,14 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
 
                     _scorecardControl.RunReport += ScorecardControl_RunReport;
 
-                    _scorecardControl.RecordingRightsMask = recordingObject == null ? (IRRightsMask)0 : recordingObject.RightsMask;
-
                     _splitContainer.Panel2.Controls.Add(_scorecardControl);
                 }
                 else
                 {
                     _scorecardControl.Visible = true;
                 }
+
+                _scorecardControl.RecordingRightsMask = recordingObject == null ? (IRRightsMask)0 : recordingObject.RightsMask;
 
                 // Takes the full height below its top edge, less twice the top margin. Example: a
                 // Panel2 height of 600, a top of 120 and a margin of 3 give a height of 474.
@@ -1203,9 +1209,9 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
                 ScorecardSelected(null);
 
 
-                // A new worker is made for each search. Nothing cancels an earlier worker that is
-                // still running, so whichever finishes last decides what the grid shows.
-                var backgroundWorker = new BackgroundWorker();
+                // A new worker is made for each search. An earlier worker that is still running
+                // is not cancelled, but only the latest one's results reach the grid.
+                var backgroundWorker = _searchWorker = new BackgroundWorker();
                 backgroundWorker.DoWork += executeSearchWorker_DoWork;
                 backgroundWorker.RunWorkerCompleted += executeSearchWorker_RunWorkerCompleted;
                 backgroundWorker.RunWorkerAsync(_search);
