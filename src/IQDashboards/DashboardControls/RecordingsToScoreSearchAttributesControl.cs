@@ -171,7 +171,7 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
 			}
 			catch (Exception ex)
 			{
-				TraceTopics.InteractionQuality.exception((Exception)ex);
+				TraceTopics.InteractionQuality.exception(ex);
 			}
 		}
 
@@ -204,7 +204,7 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
 			}
 			catch (Exception ex)
 			{
-				TraceTopics.InteractionQuality.exception((Exception)ex);
+				TraceTopics.InteractionQuality.exception(ex);
 				// On any failure nothing is saved, not a partial dictionary.
 				return null;
 			}
@@ -335,7 +335,7 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
 		{
             try
             {
-                hevent.Handled |= HelpUtilities.ShowTopicReference((PELMEDEX.Documentation.IHelpTopicReference)HelpIds.IqmRecordingsTOScoreViewAttributes);
+                hevent.Handled |= HelpUtilities.ShowTopicReference(HelpIds.IqmRecordingsTOScoreViewAttributes);
             }
             catch (Exception ex)
             {
@@ -740,7 +740,7 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
 			}
 			catch (Exception ex)
 			{
-				TraceTopics.InteractionQuality.exception((Exception)ex);
+				TraceTopics.InteractionQuality.exception(ex);
 			}
 		}
 
@@ -758,7 +758,7 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
 			}
 			catch (Exception ex)
 			{
-				TraceTopics.InteractionQuality.exception((Exception)ex);
+				TraceTopics.InteractionQuality.exception(ex);
 			}
 		}
 
@@ -777,7 +777,7 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
 			}
 			catch (Exception ex)
 			{
-				TraceTopics.InteractionQuality.exception((Exception)ex);
+				TraceTopics.InteractionQuality.exception(ex);
 			}
 		}
 

@@ -418,7 +418,7 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
                                 // maps to MaximumClientRights. A value that cannot be parsed
                                 // leaves the RightsMask unset.
                                 if (ivRmask == -1)
-                                    tempObj.RightsMask = (IRRightsMask)IRRightsMask.MaximumClientRights;
+                                    tempObj.RightsMask = IRRightsMask.MaximumClientRights;
                                 else
                                     tempObj.RightsMask = (IRRightsMask)ivRmask;
                             }
