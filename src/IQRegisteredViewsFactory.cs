@@ -383,11 +383,8 @@ namespace PELMEDEX.Interaction.Quality
                 {
                     createdView = view.IContentView;
 
-                    if (view != null)
-                    {
-                        this.ManageRegisteredView(view);
-                        view.IContentView.Closed += new EventHandler(IContentView_Closed);
-                    }
+                    this.ManageRegisteredView(view);
+                    view.IContentView.Closed += new EventHandler(IContentView_Closed);
                 }
 
                 // Returns true for a matching id even when loading fails, so createdView can be

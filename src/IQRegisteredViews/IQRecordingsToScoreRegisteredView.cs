@@ -323,13 +323,10 @@ namespace PELMEDEX.Interaction.Quality.IQRegisteredViews
         {
             if (InvokeRequired)
             {
-                MethodInvoker invoker = null;
-                if (invoker == null)
-                    invoker = delegate
-                              {
-                                  SearchResultsControl_SearchExecuted(sender, args);
-                              };
-                BeginInvoke(invoker);
+                BeginInvoke((MethodInvoker)delegate
+                            {
+                                SearchResultsControl_SearchExecuted(sender, args);
+                            });
                 return;
 
             }
@@ -510,7 +507,7 @@ namespace PELMEDEX.Interaction.Quality.IQRegisteredViews
         /// </summary>
         public static IQRecordingsToScoreRegisteredView NewView(string viewid, IQManager manager, IContentGroup contentGroup, IRegisteredView registeredView)
         {
-            using (var scopeTrace = TraceTopics.InteractionQuality.scope())
+            using (TraceTopics.InteractionQuality.scope())
             {
                 try
                 {
@@ -581,7 +578,7 @@ namespace PELMEDEX.Interaction.Quality.IQRegisteredViews
         /// <returns>IQRecordingsToScoreRegisteredView object</returns>
         public static IQRecordingsToScoreRegisteredView LoadView(ContentViewState viewState, IQManager manager, IContentGroup contentGroup, IRegisteredView registeredView)
         {
-            using (var scopeToScope = TraceTopics.InteractionQuality.scope())
+            using (TraceTopics.InteractionQuality.scope())
             {
                 try
                 {
