@@ -17,8 +17,8 @@ namespace PELMEDEX.Interaction.Quality
         /// repeated, so a new topic should take an unused number.
         /// </summary>
         public static readonly HelpTopicReference IqmAboutInteractionQualityManager = new HelpTopicReference("IQM_About_Interaction_Quality_Manager", 101, _GlobalValues);
-        public static readonly HelpTopicReference IqmRecordingsTOScoreViewAttributes = new HelpTopicReference("IQM_Recordings_to_Score_View_Attributes", 102, _GlobalValues);
-        public static readonly HelpTopicReference IqmRecordingsTOScoreView = new HelpTopicReference("IQM_Recordings_to_Score_View", 103, _GlobalValues);
+        public static readonly HelpTopicReference IqmRecordingsToScoreViewAttributes = new HelpTopicReference("IQM_Recordings_to_Score_View_Attributes", 102, _GlobalValues);
+        public static readonly HelpTopicReference IqmRecordingsToScoreView = new HelpTopicReference("IQM_Recordings_to_Score_View", 103, _GlobalValues);
         public static readonly HelpTopicReference IqmIntegerQuestionView = new HelpTopicReference("IQM_Integer_Question_View", 104, _GlobalValues);
         public static readonly HelpTopicReference IqmInteractionQualityManagerNavigationPane = new HelpTopicReference("IQM_Interaction_Quality_Manager_Navigation_Pane", 105, _GlobalValues);
         public static readonly HelpTopicReference IqmManageQuestionnaireRankings = new HelpTopicReference("IQM_Manage_Questionnaire_Rankings", 106, _GlobalValues);

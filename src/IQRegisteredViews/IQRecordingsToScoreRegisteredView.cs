@@ -427,7 +427,7 @@ namespace PELMEDEX.Interaction.Quality.IQRegisteredViews
         }
         #endregion
 
-        #region IQCafeViewCollection interface members
+        #region IIQRegisteredView interface members
 
         /// <summary>
         /// One fixed ID is shared by every instance, so the persisted-state keys are the same
@@ -469,7 +469,7 @@ namespace PELMEDEX.Interaction.Quality.IQRegisteredViews
         {
             get
             {
-                return HelpIds.IqmRecordingsTOScoreView;
+                return HelpIds.IqmRecordingsToScoreView;
             }
         }
         public IRegisteredView RegisteredView { get; set; }

@@ -335,7 +335,7 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
 		{
             try
             {
-                hevent.Handled |= HelpUtilities.ShowTopicReference(HelpIds.IqmRecordingsTOScoreViewAttributes);
+                hevent.Handled |= HelpUtilities.ShowTopicReference(HelpIds.IqmRecordingsToScoreViewAttributes);
             }
             catch (Exception ex)
             {

@@ -75,7 +75,7 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
             try
             {
                 // Handled stays true if an earlier handler already set it.
-                hevent.Handled |= PELMEDEX.Cafe.Interface.Application.HelpUtilities.ShowTopicReference(HelpIds.IqmRecordingsTOScoreViewAttributes);
+                hevent.Handled |= PELMEDEX.Cafe.Interface.Application.HelpUtilities.ShowTopicReference(HelpIds.IqmRecordingsToScoreViewAttributes);
             }
             catch (Exception exception)
             {

@@ -162,7 +162,7 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
             _scorecardSearchResultsDataGrid.DisplayModeOnly = true;
             _scorecardSearchResultsDataGrid.DisplayHeader(false);
             _scorecardSearchResultsDataGrid.AllowScorecardsDisplayed = true;
-            _scorecardSearchResultsDataGrid.HelpId = HelpIds.IqmRecordingsTOScoreView; 
+            _scorecardSearchResultsDataGrid.HelpId = HelpIds.IqmRecordingsToScoreView; 
 
             _scorecardSearchResultsDataGrid.ResultsGrid.AfterCellActivate += ResultsGrid_AfterCellActivate;
             _scorecardSearchResultsDataGrid.ResultsGrid.AfterSelectChange += ResultsGrid_AfterSelectChange;
@@ -405,33 +405,33 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
 
                         if (data == null || data.Tag == null)
                         {
-                            var tempObj = new RecordingObject
+                            var recordingObject = new RecordingObject
                                           {
                                               RecordingId = new Guid(row.Cells[ScorecardSearchDataColumnKeys.ScoredObject].Value.ToString()),
                                               DateTime = row.Cells[ScorecardSearchDataColumnKeys.RecordingDate].Value.ToString()
                                           };
 
-                            var ivRmask = 0;
-                            if (Int32.TryParse(row.Cells[ScorecardSearchDataColumnKeys.RightsMask].Value.ToString(), out ivRmask))
+                            var rowRightsMask = 0;
+                            if (Int32.TryParse(row.Cells[ScorecardSearchDataColumnKeys.RightsMask].Value.ToString(), out rowRightsMask))
                             {
                                 // A rights mask of -1 in the row stands for every right, so it
                                 // maps to MaximumClientRights. A value that cannot be parsed
                                 // leaves the RightsMask unset.
-                                if (ivRmask == -1)
-                                    tempObj.RightsMask = IRRightsMask.MaximumClientRights;
+                                if (rowRightsMask == -1)
+                                    recordingObject.RightsMask = IRRightsMask.MaximumClientRights;
                                 else
-                                    tempObj.RightsMask = (IRRightsMask)ivRmask;
+                                    recordingObject.RightsMask = (IRRightsMask)rowRightsMask;
                             }
 
                             // A row may carry ResultData without a RecordingObject. In that case
                             // only the Tag is filled in and the existing QForm is kept.
                             if (data == null)
                             {
-                                data = new ScorecardSearchResultsDataGrid.ResultData(_scorecardSearchResultsDataGrid.GetQFormFromRow(row), tempObj);
+                                data = new ScorecardSearchResultsDataGrid.ResultData(_scorecardSearchResultsDataGrid.GetQFormFromRow(row), recordingObject);
                             }
                             else
                             {
-                                data.Tag = tempObj;
+                                data.Tag = recordingObject;
                             }
 
                             row.Tag = data;
@@ -439,21 +439,21 @@ namespace PELMEDEX.Interaction.Quality.IQDashboards.DashboardControls
 
                         if(data != null && data.Tag != null)
                         {
-                            var tObj = data.Tag as RecordingObject;
-                            TraceTopics.InteractionQuality.note("GetRecordingObject succeeded for Recording={}, Id={}", tObj.RecordingTitle, tObj.RecordingId);
+                            var recordingObject = data.Tag as RecordingObject;
+                            TraceTopics.InteractionQuality.note("GetRecordingObject succeeded for Recording={}, Id={}", recordingObject.RecordingTitle, recordingObject.RecordingId);
 
                             // some cases, we need to ensure the dbrecording data has been set
-                            if (getdata && tObj != null && tObj.DBRecording == null)
+                            if (getdata && recordingObject != null && recordingObject.DBRecording == null)
                             {
-                                TraceTopics.InteractionQuality.note("adding recordingId={} to needDataRecordingsList", tObj.RecordingId);
-                                needsDataRecordings.Add(tObj);
+                                TraceTopics.InteractionQuality.note("adding recordingId={} to needDataRecordingsList", recordingObject.RecordingId);
+                                needsDataRecordings.Add(recordingObject);
                             }
 
                             results.Add(new ScorecardResultsData(row, data));
                         }
                         else
                         {
-                            TraceTopics.InteractionQuality.note("tempObj RecordingObject is null");
+                            TraceTopics.InteractionQuality.note("RecordingObject is null");
                         }
                     }
 
