@@ -10,7 +10,7 @@ using Xunit;
 
 namespace PELMEDEX.Interaction.Quality.Tests
 {
-    /// <summary>Job 2: the attributes dialog offers its defaults; Create View adds the view, Cancel adds nothing.</summary>
+    /// <summary>The attributes dialog offers its defaults; Create View adds the view, Cancel adds nothing.</summary>
     public class CreateViewTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace PELMEDEX.Interaction.Quality.Tests
 {
-    /// <summary>Job 8: F1 shows the attributes help topic; a user title becomes the view's title.</summary>
+    /// <summary>F1 shows the attributes help topic; a user title becomes the view's title.</summary>
     public class HelpAndTitleTests
     {
         static string HelpShown()

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace PELMEDEX.Interaction.Quality.Tests
 {
-    /// <summary>Job 6: scorecards changed or deleted on the server reach the open view through the module's watch.</summary>
+    /// <summary>Scorecards changed or deleted on the server reach the open view through the module's watch.</summary>
     public class LiveUpdateTests
     {
         static string Status(IQRecordingsToScoreRegisteredView view, int form)

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace PELMEDEX.Interaction.Quality.Tests
 {
-    /// <summary>Job 1: the host loads the module, which registers itself, its view and its commands and watches the recorder database.</summary>
+    /// <summary>The host loads the module, which registers itself, its view and its commands and watches the recorder database.</summary>
     public class ModuleTests
     {
         [Fact]

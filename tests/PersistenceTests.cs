@@ -14,7 +14,7 @@ using Xunit;
 
 namespace PELMEDEX.Interaction.Quality.Tests
 {
-    /// <summary>Job 7: a view's search survives the host closing and starting again.</summary>
+    /// <summary>A view's search survives the host closing and starting again.</summary>
     public class PersistenceTests
     {
         static string[] Settings(Control view)

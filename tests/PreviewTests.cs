@@ -9,7 +9,7 @@ using Xunit;
 
 namespace PELMEDEX.Interaction.Quality.Tests
 {
-    /// <summary>Job 4: the selected scorecard is previewed; Job 5: scoring loads it and stops at the license check.</summary>
+    /// <summary>The selected scorecard is previewed; scoring loads it and stops at the license check.</summary>
     public class PreviewTests
     {
         static string Text(Control view, string name)

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace PELMEDEX.Interaction.Quality.Tests
 {
-    /// <summary>Job 3: the search sent to the recorder server lists exactly the matching scorecards.</summary>
+    /// <summary>The search sent to the recorder server lists exactly the matching scorecards.</summary>
     public class SearchTests
     {
         [Fact]
